@@ -1,0 +1,14 @@
+namespace AlviTix
+{
+    public enum SnmpErrorCode
+    {
+        NoError,
+        UnexpectedError,
+        NoResponce,
+        WrongUserOrPassword,
+        DiscoveryFail,
+        GetFail,
+        SetFail,
+        ResponceCheckFail
+    }
+}
