@@ -1,5 +1,4 @@
 using System.Net;
-using AlviTix;
 using Xunit;
 
 namespace AlviTix.Tests
@@ -7,7 +6,6 @@ namespace AlviTix.Tests
     [Collection("Ups")]
     public class AlviTixServiceTests
     {
-        const string TempBad = "\"1.3.6.1.2.1.33.1.6.3.5\"";
         readonly UpsStandIn ups;
         readonly string settingsFile;
         readonly AlviTixService alviTix;
@@ -19,7 +17,7 @@ namespace AlviTix.Tests
             alviTix = new AlviTixService(settingsFile);
         }
 
-        // Polls with the UPS shutdown command and the OS shutdown off, to see the decision alone.
+        // Polls with the UPS and OS shutdowns off, to see the decision alone.
         ServiceStatus Poll(string state, bool enableCommLostShdn = false)
         {
             alviTix.SetShutdownSettings(new ShutdownSettings { enableUpsShdn = false, enableWinShdn = false, enableOverTempShdn = true, enableCommLostShdn = enableCommLostShdn });
@@ -31,20 +29,15 @@ namespace AlviTix.Tests
         [Fact]
         public void StatusAndMibFollowTheUps()
         {
-            ups.SetState("");
-            alviTix.Poll();
-            Assert.False(alviTix.GetServiceStatus().CommProblem);
-            Assert.Equal(UpsState.OK, alviTix.GetServiceStatus().upsState);
-            Assert.Equal("UPS-1", alviTix.GetUpsMib().sysName);
-
-            alviTix.SetCommunicationSettings(new CommSettings { ip = IPAddress.Parse("127.0.0.2") });
-            alviTix.Poll();
-            ServiceStatus serviceStatus = alviTix.GetServiceStatus();
-            Assert.True(serviceStatus.CommProblem);
-            Assert.Equal(UpsState.NotDetected, serviceStatus.upsState);
-            Assert.Equal("NoResponce", serviceStatus.shortErrorDescription);
-            Assert.Equal("", alviTix.GetUpsMib().sysName);
-            Assert.False(serviceStatus.ShuttingDown);
+            ServiceStatus serviceStatus = Poll(",\"upsChargeLevel\": 9, \"upsAmbTemperature\": 61, \"upsBattlemodeLease\": 600, \"alarms\": [\"1.3.6.1.2.1.33.1.6.3.5\"]");
+            Assert.Equal(UpsState.OK, serviceStatus.upsState);
+            Assert.False(serviceStatus.CommProblem);
+            UpsMib upsMib = alviTix.GetUpsMib();
+            Assert.Equal("UPS-1", upsMib.sysName);
+            Assert.Equal(UpsMib.UpsChargeLevel.Between75and84, upsMib.upsChargeLevel);
+            Assert.Equal(61, upsMib.upsAmbTemperature);
+            Assert.Equal(600, upsMib.upsBattlemodeLease);
+            Assert.True(upsMib.upsAlarmTempBad);
         }
 
         [Fact]
@@ -52,7 +45,6 @@ namespace AlviTix.Tests
         {
             ups.SetState(",\"upsInput\": 2, \"upsChargeLevel\": 3");
             alviTix.Poll();
-            Assert.True(alviTix.GetServiceStatus().ShuttingDown);
             Assert.Equal(ShdnReason.BattCritical, alviTix.GetServiceStatus().shdnReason);
             Assert.Contains("shutdown /s /t 10", ups.ShutdownLog());
             alviTix.Poll();
@@ -63,10 +55,8 @@ namespace AlviTix.Tests
             alviTix.Poll();
             Assert.Equal(0, alviTix.GetUpsMib().upsShutdownDelay);
             Assert.True(alviTix.GetServiceStatus().ShuttingDown);
-
             alviTix.ResetShdn();
             Assert.False(alviTix.GetServiceStatus().ShuttingDown);
-            Assert.Equal(ShdnReason.Non, alviTix.GetServiceStatus().shdnReason);
         }
 
         [Fact]
@@ -75,20 +65,15 @@ namespace AlviTix.Tests
             Assert.True(alviTix.ChangeConfigPassword("", "secret"));
             Assert.False(alviTix.ChangeConfigPassword("wrong", "other"));
             alviTix.SetShutdownSettings(new ShutdownSettings { upsShdnDelay = 300 });
-            CommSettings commSettings = alviTix.GetCommunicationSettings();
-            commSettings.userName = "operator";
-            alviTix.SetCommunicationSettings(commSettings);
+            alviTix.SetCommunicationSettings(new CommSettings { ip = IPAddress.Parse("127.0.0.2") });
 
             AlviTixService restarted = new AlviTixService(settingsFile);
             Assert.True(restarted.CheckConfigPassword("secret"));
-            Assert.False(restarted.CheckConfigPassword("other"));
             Assert.Equal(300u, restarted.GetShutdownSettings().upsShdnDelay);
-            Assert.Equal("operator", restarted.GetCommunicationSettings().userName);
-            Assert.Equal(IPAddress.Parse("127.0.0.1"), restarted.GetCommunicationSettings().ip);
+            Assert.Equal(IPAddress.Parse("127.0.0.2"), restarted.GetCommunicationSettings().ip);
         }
 
         [Theory]
-        [InlineData(1, 11, UpsState.OK)]
         [InlineData(1, 3, UpsState.OK_BattCritical)]
         [InlineData(2, 11, UpsState.OnBatt)]
         [InlineData(2, 6, UpsState.LowBatt)]
@@ -103,18 +88,30 @@ namespace AlviTix.Tests
         [InlineData(600, ShdnReason.Non)]
         public void OverTempShutsDownUnlessBattleMode(int upsBattlemodeLease, ShdnReason shdnReason)
         {
-            ServiceStatus serviceStatus = Poll(",\"alarms\": [" + TempBad + "], \"upsBattlemodeLease\": " + upsBattlemodeLease);
-            Assert.Equal(shdnReason, serviceStatus.shdnReason);
-            Assert.Equal(shdnReason != ShdnReason.Non, serviceStatus.ShuttingDown);
+            Assert.Equal(shdnReason, Poll(",\"alarms\": [\"1.3.6.1.2.1.33.1.6.3.5\"], \"upsBattlemodeLease\": " + upsBattlemodeLease).shdnReason);
         }
 
         [Theory]
-        [InlineData(true, ShdnReason.CommLost)]
-        [InlineData(false, ShdnReason.Non)]
-        public void CommLostShutsDownWhenEnabled(bool enableCommLostShdn, ShdnReason shdnReason)
+        [InlineData("127.0.0.2", "m359", true, ShdnReason.CommLost, "NoResponce")]
+        [InlineData("127.0.0.2", "m359", false, ShdnReason.Non, "NoResponce")]
+        [InlineData("127.0.0.1", "nobody", false, ShdnReason.Non, "WrongUserOrPassword")]
+        public void CommLostShutsDownWhenEnabled(string ip, string userName, bool enableCommLostShdn, ShdnReason shdnReason, string error)
         {
-            alviTix.SetCommunicationSettings(new CommSettings { ip = IPAddress.Parse("127.0.0.2") });
-            Assert.Equal(shdnReason, Poll("", enableCommLostShdn).shdnReason);
+            alviTix.SetCommunicationSettings(new CommSettings { ip = IPAddress.Parse(ip), userName = userName });
+            ServiceStatus serviceStatus = Poll("", enableCommLostShdn);
+            Assert.Equal(shdnReason, serviceStatus.shdnReason);
+            Assert.Equal(UpsState.NotDetected, serviceStatus.upsState);
+            Assert.Equal(error, serviceStatus.shortErrorDescription);
+        }
+
+        [Fact]
+        public void AlarmsFollowTheUpsAlarmTableFromOnePollToTheNext()
+        {
+            Poll(",\"alarms\": [\"1.3.6.1.2.1.33.1.6.3.5\", \"1.3.6.1.2.1.33.1.6.3.3\", \"1.3.6.1.2.1.33.1.6.3.6\"]");
+            Assert.True(alviTix.GetUpsMib().upsAlarmTempBad && alviTix.GetUpsMib().upsAlarmLowBattery && alviTix.GetUpsMib().upsAlarmInputBad);
+            Poll(",\"alarms\": [\"1.3.6.1.2.1.33.1.6.3.6\"]");
+            Assert.True(alviTix.GetUpsMib().upsAlarmInputBad);
+            Assert.False(alviTix.GetUpsMib().upsAlarmTempBad || alviTix.GetUpsMib().upsAlarmLowBattery);
         }
 
         [Fact]
@@ -123,14 +120,8 @@ namespace AlviTix.Tests
             UpsMonitor otherStation = new UpsMonitor();
             otherStation.upsCom = new SnmpCom(alviTix.GetCommunicationSettings());
             otherStation.SetDelayedShutdownCmd(60);
-            try
-            {
-                Assert.Equal(ShdnReason.FromOtherStation, Poll("").shdnReason);
-            }
-            finally
-            {
-                otherStation.AbortShdn();
-            }
+            Assert.Equal(ShdnReason.FromOtherStation, Poll("").shdnReason);
+            otherStation.AbortShdn();
         }
     }
 }

@@ -2,54 +2,51 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using AlviTix;
 using Xunit;
 
 namespace AlviTix.Tests
 {
-    // Runs the UPS stand-in (stubs/ups-agent) on its own state file for the tests of the "Ups" collection.
+    // Runs the UPS stand-in (stubs/ups-agent) on a state file of its own for the tests.
     public class UpsStandIn : IDisposable
     {
-        public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-        public readonly string Dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../"));
+        readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()) + "/";
         readonly Process agent;
 
         public UpsStandIn()
         {
-            Directory.CreateDirectory(Dir);
-            Environment.SetEnvironmentVariable("SHUTDOWN_LOG", Path.Combine(Dir, "shutdown.log"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("SHUTDOWN_LOG", dir + "shutdown.log");
             SetState("");
-            agent = Process.Start(new ProcessStartInfo("node", "--openssl-legacy-provider stubs/ups-agent/agent.js " + Path.Combine(Dir, "state.json")) { UseShellExecute = false, WorkingDirectory = Root });
+            agent = Process.Start(new ProcessStartInfo("node", "--openssl-legacy-provider " + Root + "stubs/ups-agent/agent.js " + dir + "state.json") { UseShellExecute = false });
             Thread.Sleep(1000);
         }
 
-        // Writes the stand-in's state file: stubs/ups-agent/state.json with the given JSON members over it.
+        // stubs/ups-agent/state.json with the given JSON members over it
         public void SetState(string members)
         {
-            string state = File.ReadAllText(Path.Combine(Root, "stubs/ups-agent/state.json")).TrimEnd().TrimEnd('}');
-            File.WriteAllText(Path.Combine(Dir, "state.json"), state + members + "}");
+            File.WriteAllText(dir + "state.json", File.ReadAllText(Root + "stubs/ups-agent/state.json").TrimEnd().TrimEnd('}') + members + "}");
             Thread.Sleep(400);
         }
 
-        // A new settings file made from stubs/AlviTix.xml, which points the service at the stand-in.
+        // A copy of stubs/AlviTix.xml, which points the service at the stand-in
         public string NewSettingsFile()
         {
-            string settingsFile = Path.Combine(Dir, Guid.NewGuid() + ".xml");
-            File.Copy(Path.Combine(Root, "stubs/AlviTix.xml"), settingsFile);
+            string settingsFile = dir + Guid.NewGuid() + ".xml";
+            File.Copy(Root + "stubs/AlviTix.xml", settingsFile);
             return settingsFile;
         }
 
         public string ShutdownLog()
         {
-            string log = Path.Combine(Dir, "shutdown.log");
-            for (int i = 0; i < 20 && !File.Exists(log); i++) Thread.Sleep(100);
-            return File.Exists(log) ? File.ReadAllText(log) : "";
+            for (int i = 0; i < 20 && !File.Exists(dir + "shutdown.log"); i++) Thread.Sleep(100);
+            return File.ReadAllText(dir + "shutdown.log");
         }
 
         public void Dispose()
         {
             agent.Kill();
-            Directory.Delete(Dir, true);
+            Directory.Delete(dir, true);
         }
     }
 

@@ -26,8 +26,6 @@ namespace AlviTix
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public class AlviTixService : IAlviTix
     {
-        public const int PollInterval = 2000;
-
         readonly string settingsFile;
         readonly object sync = new object();
         readonly UpsMonitor upsMonitor = new UpsMonitor();
@@ -58,7 +56,7 @@ namespace AlviTix
                 while (polling)
                 {
                     Poll();
-                    Thread.Sleep(PollInterval);
+                    Thread.Sleep(2000);
                 }
             }) { IsBackground = true }.Start();
         }

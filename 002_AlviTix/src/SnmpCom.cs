@@ -17,10 +17,6 @@ namespace AlviTix
     // SNMPv3 client of the UPS: runs discovery before the first request and again after a failure.
     public class SnmpCom
     {
-        const int Port = 161;
-        const int Timeout = 1500;
-        const int Retry = 1;
-
         CommSettings commSettings;
         SecureAgentParameters param;
 
@@ -49,7 +45,7 @@ namespace AlviTix
             vbList.Add(oid, new Integer32(value));
             if (GetIntFromList(Request(PduType.Set, vbList), oid) != value)
             {
-                throw new SnmpComException(SnmpErrorCode.ResponceCheckFail, "UPS answered the set of " + oid + " with another value");
+                throw new SnmpComException(SnmpErrorCode.ResponceCheckFail, "Set of " + oid + " answered with another value");
             }
         }
 
@@ -57,29 +53,28 @@ namespace AlviTix
         {
             try
             {
-                using (UdpTarget target = new UdpTarget(commSettings.ip, Port, Timeout, Retry))
+                using (UdpTarget target = new UdpTarget(commSettings.ip, 161, 1500, 1))
                 {
                     if (param == null)
                     {
                         param = new SecureAgentParameters();
                         if (!target.Discovery(param))
                         {
-                            throw new SnmpComException(SnmpErrorCode.DiscoveryFail, "SNMP discovery of " + commSettings.ip + " failed");
+                            throw new SnmpComException(SnmpErrorCode.DiscoveryFail, "Discovery failed");
                         }
-                        param.authPriv(commSettings.userName,
-                            commSettings.snmpAuthentication == CommSettings.SnmpAuthentication.MD5 ? AuthenticationDigests.MD5 : AuthenticationDigests.None, commSettings.password,
-                            commSettings.snmpPrivacy == CommSettings.SnmpPrivacy.DES ? PrivacyProtocols.DES : PrivacyProtocols.None, commSettings.password);
+                        param.authPriv(commSettings.userName, (AuthenticationDigests)commSettings.snmpAuthentication, commSettings.password,
+                            (PrivacyProtocols)commSettings.snmpPrivacy, commSettings.password);
                     }
                     Pdu pdu = new Pdu(type);
                     pdu.VbList.Add(vbList);
                     Pdu result = target.Request(pdu, param).ScopedPdu;
                     if (result.Type == PduType.Report)
                     {
-                        throw new SnmpComException(SnmpErrorCode.WrongUserOrPassword, "UPS refused user " + commSettings.userName + " (" + result.VbList[0].Oid + ")");
+                        throw new SnmpComException(SnmpErrorCode.WrongUserOrPassword, "Wrong user or password (" + result.VbList[0].Oid + ")");
                     }
                     if (result.ErrorStatus != 0)
                     {
-                        throw new SnmpComException(type == PduType.Set ? SnmpErrorCode.SetFail : SnmpErrorCode.GetFail, "UPS answered with error status " + result.ErrorStatus);
+                        throw new SnmpComException(type == PduType.Set ? SnmpErrorCode.SetFail : SnmpErrorCode.GetFail, "Error status " + result.ErrorStatus);
                     }
                     return result.VbList;
                 }
@@ -100,7 +95,7 @@ namespace AlviTix
                     return (T)v.Value;
                 }
             }
-            throw new SnmpComException(SnmpErrorCode.GetFail, "UPS gave no value for " + oid);
+            throw new SnmpComException(SnmpErrorCode.GetFail, "No value for " + oid);
         }
 
         public static string GetStringFromList(VbCollection list, Oid oid)

@@ -1,7 +1,5 @@
-// Stand-in for the NuGet package SnmpSharpNet, which is not served here (NU1101): the types and
-// members that AlviTix calls, written for this project. BER encoding and decoding, SNMPv3 messages
-// with USM (password to key, key localisation, HMAC-MD5-96, DES-CBC), discovery, UDP with a timeout
-// and retries.
+// Stand-in for the NuGet package SnmpSharpNet (not served here): the members that AlviTix calls, written
+// for this project. BER, SNMPv3 with USM (key localisation, HMAC-MD5-96, DES-CBC), discovery, UDP.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,10 +10,8 @@ using System.Text;
 
 namespace SnmpSharpNet
 {
-    public enum PduType { Get = 0xA0, GetNext = 0xA1, Response = 0xA2, Set = 0xA3, Report = 0xA8 }
-
+    public enum PduType { Get = 0xA0, GetNext = 0xA1, Set = 0xA3, Report = 0xA8 }
     public enum AuthenticationDigests { None, MD5 }
-
     public enum PrivacyProtocols { None, DES }
 
     static class Ber
@@ -67,7 +63,7 @@ namespace SnmpSharpNet
         }
     }
 
-    // Any BER value: its tag and content; the types below read their content.
+    // Any BER value: its tag and content
     public class AsnType
     {
         internal byte Tag = 0x05;
@@ -82,26 +78,19 @@ namespace SnmpSharpNet
     public class Integer32 : AsnType
     {
         public Integer32() { Tag = 0x02; }
-
         public Integer32(int value) : this() { Data = Ber.Int(value).Skip(2).ToArray(); }
-
         public int Value { get { return (int)Ber.ToLong(this, true); } }
-
-        public override string ToString() { return Value.ToString(); }
     }
 
     public class TimeTicks : AsnType
     {
         public TimeTicks() { Tag = 0x43; }
-
-        // hundredths of a second
         public uint Value { get { return (uint)Ber.ToLong(this, false); } }
     }
 
     public class OctetString : AsnType
     {
         public OctetString() { Tag = 0x04; }
-
         public override string ToString() { return Encoding.UTF8.GetString(Data); }
     }
 
@@ -155,17 +144,11 @@ namespace SnmpSharpNet
         }
 
         public static bool operator ==(Oid a, Oid b) { return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b); }
-
         public static bool operator !=(Oid a, Oid b) { return !(a == b); }
-
         public static bool operator <(Oid a, Oid b) { return a.CompareTo(b) < 0; }
-
         public static bool operator >(Oid a, Oid b) { return a.CompareTo(b) > 0; }
-
         public override bool Equals(object obj) { return obj is Oid && Data.SequenceEqual(((Oid)obj).Data); }
-
         public override int GetHashCode() { return ToString().GetHashCode(); }
-
         public override string ToString() { return string.Join(".", Parts); }
     }
 
@@ -178,20 +161,15 @@ namespace SnmpSharpNet
     public class VbCollection : List<Vb>
     {
         public void Add(Oid oid, AsnType value) { Add(new Vb { Oid = oid, Value = value }); }
-
         public void Add(Oid oid) { Add(oid, new AsnType()); }
-
         public void Add(VbCollection list) { AddRange(list); }
-
         public bool ContainsOid(Oid oid) { return this.Any(v => v.Oid == oid); }
     }
 
     public class Pdu
     {
         public PduType Type;
-        public int RequestId;
         public int ErrorStatus;
-        public int ErrorIndex;
         public VbCollection VbList = new VbCollection();
 
         public Pdu(PduType type) { Type = type; }
@@ -200,9 +178,7 @@ namespace SnmpSharpNet
         {
             List<AsnType> items = Ber.Items(pdu);
             Type = (PduType)pdu.Tag;
-            RequestId = (int)Ber.ToLong(items[0], true);
             ErrorStatus = (int)Ber.ToLong(items[1], true);
-            ErrorIndex = (int)Ber.ToLong(items[2], true);
             foreach (AsnType vb in Ber.Items(items[3]))
             {
                 List<AsnType> pair = Ber.Items(vb);
@@ -211,10 +187,10 @@ namespace SnmpSharpNet
         }
 
         // A request carries values only when it sets them.
-        internal byte[] Encode()
+        internal byte[] Encode(int requestId)
         {
             byte[][] vbs = VbList.Select(v => Ber.Tlv(0x30, v.Oid.Encode(), Type == PduType.Set ? v.Value.Encode() : new AsnType().Encode())).ToArray();
-            return Ber.Tlv((int)Type, Ber.Int(RequestId), Ber.Int(ErrorStatus), Ber.Int(ErrorIndex), Ber.Tlv(0x30, vbs));
+            return Ber.Tlv((int)Type, Ber.Int(requestId), Ber.Int(0), Ber.Int(0), Ber.Tlv(0x30, vbs));
         }
     }
 
@@ -246,16 +222,10 @@ namespace SnmpSharpNet
             }
         }
 
-        internal byte[] Digest(byte[] message)
-        {
-            using (HMACMD5 hmac = new HMACMD5(authKey)) return hmac.ComputeHash(message).Take(12).ToArray();
-        }
-
         internal byte[] Des(byte[] data, byte[] salt, bool encrypt)
         {
             using (DES des = DES.Create())
             {
-                des.Mode = CipherMode.CBC;
                 des.Padding = PaddingMode.None;
                 des.Key = privKey.Take(8).ToArray();
                 des.IV = privKey.Skip(8).Select((b, i) => (byte)(b ^ salt[i])).ToArray();
@@ -270,7 +240,7 @@ namespace SnmpSharpNet
         internal byte[] Encode(Pdu pdu, int msgId)
         {
             bool auth = authKey != null, priv = auth && privKey != null;
-            byte[] scopedPdu = Ber.Tlv(0x30, Ber.Tlv(0x04, EngineId), Ber.Tlv(0x04), pdu.Encode());
+            byte[] scopedPdu = Ber.Tlv(0x30, Ber.Tlv(0x04, EngineId), Ber.Tlv(0x04), pdu.Encode(msgId));
             byte[] salt = new byte[0];
             if (priv)
             {
@@ -283,7 +253,11 @@ namespace SnmpSharpNet
                 Ber.Tlv(0x04, Ber.Tlv(0x30, Ber.Tlv(0x04, EngineId), Ber.Int(EngineBoots), Ber.Int(time),
                     Ber.Tlv(0x04, Encoding.UTF8.GetBytes(securityName)), Ber.Tlv(0x04, digest), Ber.Tlv(0x04, salt))),
                 scopedPdu);
-            return auth ? message(Digest(message(new byte[12]))) : message(new byte[0]);
+            if (!auth) return message(new byte[0]);
+            using (HMACMD5 hmac = new HMACMD5(authKey))
+            {
+                return message(hmac.ComputeHash(message(new byte[12])).Take(12).ToArray());
+            }
         }
     }
 
@@ -325,7 +299,7 @@ namespace SnmpSharpNet
             socket.Connect(peer, port);
         }
 
-        // Asks the agent for its engine ID, boots and time with an empty request that it answers with a Report.
+        // An empty request, answered with a Report that tells the engine ID, boots and time
         public bool Discovery(SecureAgentParameters param)
         {
             SnmpV3Packet report = Request(new Pdu(PduType.Get), new SecureAgentParameters());
@@ -338,8 +312,7 @@ namespace SnmpSharpNet
 
         public SnmpV3Packet Request(Pdu pdu, SecureAgentParameters param)
         {
-            pdu.RequestId = ++msgId;
-            byte[] request = param.Encode(pdu, msgId);
+            byte[] request = param.Encode(pdu, ++msgId);
             byte[] buffer = new byte[65535];
             for (int i = 0; i <= retry; i++)
             {
@@ -355,15 +328,11 @@ namespace SnmpSharpNet
                 }
                 catch (SocketException)
                 {
-                    // no answer in time, or refused: send again
                 }
             }
             throw new TimeoutException("No response from " + socket.RemoteEndPoint);
         }
 
-        public void Dispose()
-        {
-            socket.Close();
-        }
+        public void Dispose() { socket.Close(); }
     }
 }

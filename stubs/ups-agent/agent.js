@@ -1,6 +1,5 @@
-// Stand-in for the UPS: an SNMPv3 agent (npm's net-snmp) on UDP 127.0.0.1:161 that serves the OIDs
-// of UpsMonitor.Oid.cs from a JSON state file, re-read whenever the file changes.
-// Run: node --openssl-legacy-provider agent.js [state.json]   (DES needs the legacy provider)
+// Stand-in for the UPS: an SNMPv3 agent on UDP 127.0.0.1:161 serving the OIDs of UpsMonitor.Oid.cs
+// from a JSON state file that it re-reads when it changes. Run: node --openssl-legacy-provider agent.js [state.json]
 const fs = require("fs");
 const path = require("path");
 const snmp = require("net-snmp");
@@ -29,8 +28,7 @@ agent.getAuthorizer().addUser({
 });
 const mib = agent.getMib();
 
-// A UPS acts on its shutdown commands: a delayed or extended shutdown counts down from the given
-// seconds, 2 on the immediate shutdown command aborts it.
+// A delayed or extended shutdown sets the delay in seconds, 2 on the immediate shutdown aborts it.
 function command(request) {
     if (request.operation == snmp.PduType.SetRequest) {
         if (request.oid.startsWith(ups + "2.6.")) {
@@ -58,7 +56,7 @@ mib.registerProvider({
     tableIndex: [{ columnName: "upsAlarmId" }]
 });
 
-// The state file: the values above by name (the two delays in seconds) and "alarms", a list of alarm OIDs.
+// The state file: the values above by name (TimeTicks in seconds) and "alarms", a list of alarm OIDs.
 let alarmCount = 0;
 function load() {
     let state;
