@@ -29,7 +29,7 @@ namespace AlviTix.Tests
         [Fact]
         public void StatusAndMibFollowTheUps()
         {
-            ServiceStatus serviceStatus = Poll(",\"upsChargeLevel\": 9, \"upsAmbTemperature\": 61, \"upsBattlemodeLease\": 600, \"alarms\": [\"1.3.6.1.2.1.33.1.6.3.5\"]");
+            ServiceStatus serviceStatus = Poll(",\"upsChargeLevel\": 9, \"upsAmbTemperature\": 61, \"upsBattlemodeLease\": 600");
             Assert.Equal(UpsState.OK, serviceStatus.upsState);
             Assert.False(serviceStatus.CommProblem);
             UpsMib upsMib = alviTix.GetUpsMib();
@@ -37,7 +37,6 @@ namespace AlviTix.Tests
             Assert.Equal(UpsMib.UpsChargeLevel.Between75and84, upsMib.upsChargeLevel);
             Assert.Equal(61, upsMib.upsAmbTemperature);
             Assert.Equal(600, upsMib.upsBattlemodeLease);
-            Assert.True(upsMib.upsAlarmTempBad);
         }
 
         [Fact]

@@ -23,7 +23,7 @@ namespace AlviTix
         public string configPassword = String.Empty;
     }
 
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public class AlviTixService : IAlviTix
     {
         readonly string settingsFile;

@@ -5,7 +5,7 @@ const path = require("path");
 const snmp = require("net-snmp");
 
 const stateFile = process.argv[2] || path.join(__dirname, "state.json");
-const T = snmp.ObjectType, rw = snmp.MaxAccess["read-write"];
+const T = snmp.ObjectType, rw = snmp.MaxAccess["read-write"], ro = snmp.MaxAccess["read-only"];
 const ups = "1.3.6.1.4.1.23892.22.";
 const scalars = {
     sysContact: ["1.3.6.1.2.1.1.4", T.OctetString], sysName: ["1.3.6.1.2.1.1.5", T.OctetString],
@@ -49,9 +49,9 @@ mib.registerProvider({
     name: "upsAlarmTable", type: snmp.MibProviderType.Table, oid: "1.3.6.1.2.1.33.1.6.2.1",
     maxAccess: snmp.MaxAccess["not-accessible"],
     tableColumns: [
-        { number: 1, name: "upsAlarmId", type: T.Integer, maxAccess: snmp.MaxAccess["read-only"] },
-        { number: 2, name: "upsAlarmDescr", type: T.OID, maxAccess: snmp.MaxAccess["read-only"] },
-        { number: 3, name: "upsAlarmTime", type: T.TimeTicks, maxAccess: snmp.MaxAccess["read-only"] }
+        { number: 1, name: "upsAlarmId", type: T.Integer, maxAccess: ro },
+        { number: 2, name: "upsAlarmDescr", type: T.OID, maxAccess: ro },
+        { number: 3, name: "upsAlarmTime", type: T.TimeTicks, maxAccess: ro }
     ],
     tableIndex: [{ columnName: "upsAlarmId" }]
 });
