@@ -17,16 +17,17 @@ namespace AlviTix.Tests
         {
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("SHUTDOWN_LOG", dir + "shutdown.log");
+            Environment.SetEnvironmentVariable("PATH", Root + "stubs:" + Environment.GetEnvironmentVariable("PATH"));
             SetState("");
-            agent = Process.Start(new ProcessStartInfo("node", "--openssl-legacy-provider " + Root + "stubs/ups-agent/agent.js " + dir + "state.json") { UseShellExecute = false });
-            Thread.Sleep(1000);
+            agent = Process.Start(new ProcessStartInfo("node", "--openssl-legacy-provider " + Root + "stubs/ups-agent/agent.js " + dir + "state.json") { UseShellExecute = false, RedirectStandardOutput = true });
+            agent.StandardOutput.ReadLine();
         }
 
         // stubs/ups-agent/state.json with the given JSON members over it
         public void SetState(string members)
         {
             File.WriteAllText(dir + "state.json", File.ReadAllText(Root + "stubs/ups-agent/state.json").TrimEnd().TrimEnd('}') + members + "}");
-            Thread.Sleep(400);
+            Thread.Sleep(500);
         }
 
         // A copy of stubs/AlviTix.xml, which points the service at the stand-in

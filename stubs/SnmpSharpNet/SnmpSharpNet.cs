@@ -69,10 +69,7 @@ namespace SnmpSharpNet
         internal byte Tag = 0x05;
         internal byte[] Data = new byte[0];
 
-        internal byte[] Encode()
-        {
-            return Ber.Tlv(Tag, Data);
-        }
+        internal byte[] Encode() { return Ber.Tlv(Tag, Data); }
     }
 
     public class Integer32 : AsnType
@@ -97,7 +94,6 @@ namespace SnmpSharpNet
     public class Oid : AsnType
     {
         public Oid() { Tag = 0x06; }
-
         public Oid(string oid) : this()
         {
             uint[] parts = oid.Split('.').Select(uint.Parse).ToArray();
@@ -152,11 +148,7 @@ namespace SnmpSharpNet
         public override string ToString() { return string.Join(".", Parts); }
     }
 
-    public class Vb
-    {
-        public Oid Oid;
-        public AsnType Value;
-    }
+    public class Vb { public Oid Oid; public AsnType Value; }
 
     public class VbCollection : List<Vb>
     {

@@ -58,11 +58,9 @@ namespace EvtaRo
             this.configPasswordLabel = new Label();
             this.configPasswordTextBox = new TextBox();
             this.messageLabel = new Label();
-            this.trayMenu.SuspendLayout();
             this.SuspendLayout();
             this.notifyIcon.ContextMenuStrip = this.trayMenu;
             this.notifyIcon.Icon = global::EvtaRo.Properties.Resources.BattBad;
-            this.notifyIcon.Text = "EvtaRo";
             this.notifyIcon.Visible = true;
             this.notifyIcon.DoubleClick += new System.EventHandler(this.openMenuItem_Click);
             this.trayMenu.Items.AddRange(new ToolStripItem[] {
@@ -190,7 +188,6 @@ namespace EvtaRo
             this.Name = "MainForm";
             this.Text = "EvtaRo";
             this.FormClosing += new FormClosingEventHandler(this.MainForm_FormClosing);
-            this.trayMenu.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
