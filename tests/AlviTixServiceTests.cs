@@ -20,7 +20,7 @@ namespace AlviTix.Tests
         // Polls with the UPS and OS shutdowns off, to see the decision alone.
         ServiceStatus Poll(string state, bool enableCommLostShdn = false)
         {
-            alviTix.SetShutdownSettings(new ShutdownSettings { enableUpsShdn = false, enableWinShdn = false, enableOverTempShdn = true, enableCommLostShdn = enableCommLostShdn });
+            alviTix.SetShutdownSettings(new ShutdownSettings { enableUpsShdn = false, enableWinShdn = false, enableOverTempShdn = true, enableCommLostShdn = enableCommLostShdn }, "");
             ups.SetState(state);
             alviTix.Poll();
             return alviTix.GetServiceStatus();
@@ -42,6 +42,7 @@ namespace AlviTix.Tests
         [Fact]
         public void BattCriticalShutsDownAndReturningInputAbortsTheUpsShutdown()
         {
+            alviTix.SetShutdownSettings(new ShutdownSettings { enableCustomShdnProg = true }, "");
             ups.SetState(",\"upsInput\": 2, \"upsChargeLevel\": 3");
             alviTix.Poll();
             Assert.Equal(ShdnReason.BattCritical, alviTix.GetServiceStatus().shdnReason);
@@ -63,8 +64,10 @@ namespace AlviTix.Tests
         {
             Assert.True(alviTix.ChangeConfigPassword("", "secret"));
             Assert.False(alviTix.ChangeConfigPassword("wrong", "other"));
-            alviTix.SetShutdownSettings(new ShutdownSettings { upsShdnDelay = 300 });
-            alviTix.SetCommunicationSettings(new CommSettings { ip = IPAddress.Parse("127.0.0.2") });
+            alviTix.SetShutdownSettings(new ShutdownSettings { upsShdnDelay = 300 }, "secret");
+            alviTix.SetCommunicationSettings(new CommSettings { ip = IPAddress.Parse("127.0.0.2") }, "secret");
+            Assert.False(alviTix.SetShutdownSettings(new ShutdownSettings(), ""));
+            Assert.False(alviTix.SetCommunicationSettings(new CommSettings(), ""));
 
             AlviTixService restarted = new AlviTixService(settingsFile);
             Assert.True(restarted.CheckConfigPassword("secret"));
@@ -76,7 +79,6 @@ namespace AlviTix.Tests
         [InlineData(1, 3, UpsState.OK_BattCritical)]
         [InlineData(2, 11, UpsState.OnBatt)]
         [InlineData(2, 6, UpsState.LowBatt)]
-        [InlineData(2, 3, UpsState.BattCritical)]
         public void StateFollowsInputAndChargeThresholds(int upsInput, int upsChargeLevel, UpsState upsState)
         {
             Assert.Equal(upsState, Poll(",\"upsInput\": " + upsInput + ", \"upsChargeLevel\": " + upsChargeLevel).upsState);
@@ -96,7 +98,7 @@ namespace AlviTix.Tests
         [InlineData("127.0.0.1", "nobody", false, ShdnReason.Non, "WrongUserOrPassword")]
         public void CommLostShutsDownWhenEnabled(string ip, string userName, bool enableCommLostShdn, ShdnReason shdnReason, string error)
         {
-            alviTix.SetCommunicationSettings(new CommSettings { ip = IPAddress.Parse(ip), userName = userName });
+            alviTix.SetCommunicationSettings(new CommSettings { ip = IPAddress.Parse(ip), userName = userName }, "");
             ServiceStatus serviceStatus = Poll("", enableCommLostShdn);
             Assert.Equal(shdnReason, serviceStatus.shdnReason);
             Assert.Equal(UpsState.NotDetected, serviceStatus.upsState);

@@ -22,7 +22,7 @@ namespace AlviTix.Tests
             this.ups = ups;
             alviTix = new AlviTixService(ups.NewSettingsFile());
             serviceHost = new ServiceHost(alviTix);
-            serviceHost.AddServiceEndpoint(typeof(IAlviTix), new NetTcpBinding(SecurityMode.None), MainForm.Address);
+            serviceHost.AddServiceEndpoint(typeof(IAlviTix), new NetTcpBinding(), MainForm.Address);
             serviceHost.Open();
         }
 

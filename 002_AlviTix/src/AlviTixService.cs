@@ -159,7 +159,7 @@ namespace AlviTix
             {
                 Process.Start(fileName, arguments);
             }
-            catch (Win32Exception e)
+            catch (Exception e) when (e is Win32Exception || e is InvalidOperationException)
             {
                 serviceStatus.longErrorDescription = fileName + ": " + e.Message;
             }
@@ -184,10 +184,14 @@ namespace AlviTix
             lock (sync) return upsMonitor.upsMib.GetCopy();
         }
 
-        public bool SetShutdownSettings(ShutdownSettings shdnSettings)
+        public bool SetShutdownSettings(ShutdownSettings shdnSettings, string configPassword)
         {
             lock (sync)
             {
+                if (configPassword != settings.configPassword)
+                {
+                    return false;
+                }
                 settings.shdnSettings = shdnSettings;
                 SaveSettings();
                 return true;
@@ -199,10 +203,14 @@ namespace AlviTix
             lock (sync) return settings.shdnSettings.GetCopy();
         }
 
-        public bool SetCommunicationSettings(CommSettings commSettings)
+        public bool SetCommunicationSettings(CommSettings commSettings, string configPassword)
         {
             lock (sync)
             {
+                if (configPassword != settings.configPassword)
+                {
+                    return false;
+                }
                 settings.commSettings = commSettings;
                 upsMonitor.upsCom = new SnmpCom(commSettings);
                 upsMonitor.ResetMib();

@@ -21,7 +21,7 @@ namespace AlviTix
         {
             alviTix = new AlviTixService(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "AlviTix", "AlviTix.xml"));
             serviceHost = new ServiceHost(alviTix);
-            serviceHost.AddServiceEndpoint(typeof(IAlviTix), new NetTcpBinding(SecurityMode.None), Address);
+            serviceHost.AddServiceEndpoint(typeof(IAlviTix), new NetTcpBinding(), Address);
             serviceHost.Open();
             alviTix.Start();
         }

@@ -76,13 +76,13 @@ namespace AlviTix
         UpsMib GetUpsMib();
 
         [OperationContract]
-        bool SetShutdownSettings(ShutdownSettings settings);
+        bool SetShutdownSettings(ShutdownSettings settings, string configPassword);
 
         [OperationContract]
         ShutdownSettings GetShutdownSettings();
 
         [OperationContract]
-        bool SetCommunicationSettings(CommSettings settings);
+        bool SetCommunicationSettings(CommSettings settings, string configPassword);
 
         [OperationContract]
         CommSettings GetCommunicationSettings();

@@ -42,7 +42,7 @@ namespace EvtaRo
         public const string Address = "net.tcp://localhost:8731/AlviTix";
         private const string NotReachable = "AlviTix service not reachable";
 
-        private ChannelFactory<IAlviTix> channelFactory = new ChannelFactory<IAlviTix>(new NetTcpBinding(SecurityMode.None), Address);
+        private ChannelFactory<IAlviTix> channelFactory = new ChannelFactory<IAlviTix>(new NetTcpBinding(), Address);
         private IAlviTix alviTix;
         private UpsData upsData = new UpsData();
         private OverTempForm overTempForm;
@@ -170,7 +170,7 @@ namespace EvtaRo
                 winShdnDelay = (uint)winShdnDelayNumeric.Value,
                 upsShdnDelay = (uint)upsShdnDelayNumeric.Value
             };
-            Apply(() => alviTix.SetShutdownSettings(shdnSettings));
+            Apply(() => alviTix.SetShutdownSettings(shdnSettings, configPasswordTextBox.Text));
         }
 
         private void applyCommButton_Click(object sender, EventArgs e)
@@ -189,7 +189,7 @@ namespace EvtaRo
                 snmpAuthentication = md5CheckBox.Checked ? CommSettings.SnmpAuthentication.MD5 : CommSettings.SnmpAuthentication.Non,
                 snmpPrivacy = desCheckBox.Checked ? CommSettings.SnmpPrivacy.DES : CommSettings.SnmpPrivacy.Non
             };
-            Apply(() => alviTix.SetCommunicationSettings(commSettings));
+            Apply(() => alviTix.SetCommunicationSettings(commSettings, configPasswordTextBox.Text));
         }
 
         private void resetShdnButton_Click(object sender, EventArgs e)
