@@ -188,7 +188,7 @@ namespace AlviTix
         {
             lock (sync)
             {
-                if (configPassword != settings.configPassword)
+                if (!CheckConfigPassword(configPassword))
                 {
                     return false;
                 }
@@ -207,7 +207,7 @@ namespace AlviTix
         {
             lock (sync)
             {
-                if (configPassword != settings.configPassword)
+                if (!CheckConfigPassword(configPassword))
                 {
                     return false;
                 }
