@@ -208,7 +208,7 @@ namespace AlviTix
         public static int ChargeLevelToMinInt(UpsChargeLevel chargeLevel)
         {
             int charge = (int)chargeLevel;
-            if ((int)chargeLevel == 0)
+            if (chargeLevel == UpsChargeLevel.Unknown)
             {
                 return -1;
             }
@@ -229,7 +229,7 @@ namespace AlviTix
 
         public string ChargeLevelString()
         {
-            if ((int)upsChargeLevel == 0)
+            if (upsChargeLevel == UpsChargeLevel.Unknown)
             {
                 return "Unknown";
             }
@@ -249,7 +249,7 @@ namespace AlviTix
 
         public string LoadLevelString()
         {
-            if ((int)upsLoadLevel == 0)
+            if (upsLoadLevel == UpsLoadLevel.Unknown)
             {
                 return "Unknown";
             }
@@ -263,8 +263,8 @@ namespace AlviTix
             }
             else
             {
-                int charge = (int)upsLoadLevel;
-                return (((charge - 1) * 10).ToString() + "%");
+                int load = (int)upsLoadLevel;
+                return (((load - 1) * 10).ToString() + "%");
             }
         }
 

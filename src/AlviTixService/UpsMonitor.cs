@@ -58,7 +58,7 @@ namespace AlviTix
 
         public void AbortShdn()
         {
-            upsCom.SetInt(UpsOid.UpsImmediateShutdownCmd, (int)2); // 2- abort shutdown
+            upsCom.SetInt(UpsOid.UpsImmediateShutdownCmd, 2); // 2- abort shutdown
             upsMib.upsShutdownDelay = 0;
         }
       
@@ -87,7 +87,7 @@ namespace AlviTix
                 }
             }
 
-            if ((PrevAlarmsResult.Count) != 0 && vbAlarmsList.Count != 0)
+            if (PrevAlarmsResult.Count != 0 && vbAlarmsList.Count != 0)
             {
                 if (GetFirstOid(vbAlarmsList).Oid < GetFirstOid(PrevAlarmsResult).Oid)
                 {

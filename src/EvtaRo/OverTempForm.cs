@@ -20,8 +20,7 @@ namespace EvtaRo
         {
             this.mainForm = mainForm;
             InitializeComponent();
-            Bitmap bitmap = Bitmap.FromHicon(SystemIcons.Exclamation.Handle);
-            this.pictureBox1.Image = bitmap;
+            this.pictureBox1.Image = Bitmap.FromHicon(SystemIcons.Exclamation.Handle);
         }
 
         public void setStatus(bool overTemp, bool shutingDown, bool battleMode)
