@@ -1,9 +1,7 @@
 using System;
 using System.Net;
-using System.Xml.Serialization;
 using System.Runtime.Serialization;
 using System.ServiceModel;
-using System.Net.NetworkInformation;
 
 namespace AlviTix
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Windows.Forms;
 using AlviTix;
-using Microsoft.Win32;
-using System.Xml.Serialization;
-using System.Drawing.Drawing2D;
 using System.Drawing;
 using System.Linq;
 using System.Net;

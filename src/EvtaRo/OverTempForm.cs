@@ -1,4 +1,3 @@
-using AlviTix;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

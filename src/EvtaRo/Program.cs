@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Threading;
 using System.Diagnostics;
-using System.Security;
-using System.Security.Permissions;
 
 namespace EvtaRo
 {
